@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LeafHandler : MonoBehaviour
+{
+    void Start() { }
+    void Update() { }
+}
