@@ -76,6 +76,10 @@ public class LeafPhysics : MonoBehaviour
 
     void Update()
     {
+        foreach (var force in new[] { PlusX, MinusX, PlusZ, MinusZ, TorqueX, TorqueZ })
+        {
+            force.Update(Time.deltaTime);
+        }
         float wind = Mathf.Max(new float[]{
             BaseWindForce * Mathf.Pow(Mathf.Abs(transform.up.y), AnglePow) * -body.velocity.y,
         });
