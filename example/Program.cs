@@ -26,7 +26,7 @@ foreach (var image in images.OrderByDescending(i => Utils.GetDepthInOrthoCam(i, 
 {
     Console.WriteLine($"  {image.name}: {Utils.GetDepthInOrthoCam(image, camera):F3}");
 }
-var leaves = Engine.Scene.Select(o => o.GetComponent<Rigidbody>()).Where(b => b != null).ToList();
+var leaves = Engine.Find<Rigidbody>();
 Console.WriteLine($"{leaves.Count} leaves; the first at height {leaves[0].transform.position.y:F2}, falling at {-leaves[0].velocity.y:F2} m/s");
 
 // What the Unity editor would set up; the tests build their scenes with it too.

@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -126,7 +125,7 @@ public class JobsTests
         spawner.Leaf = Editor.Leaf();
         Frames(51); // just over 1 s: the fifth falls due at 1 s
 
-        var leaves = Engine.Scene.Select(o => o.GetComponent<LeafPhysics>()).Where(l => l != null).ToList();
+        var leaves = Engine.Find<LeafPhysics>();
         Assert.Equal(5, leaves.Count);
         foreach (var leaf in leaves)
         {

@@ -275,7 +275,7 @@ public static class Engine
     public static readonly List<GameObject> Scene = new();
     private static readonly HashSet<MonoBehaviour> started = new();
 
-    internal static List<T> Find<T>() => Scene.SelectMany(o => o.components).OfType<T>().ToList();
+    public static List<T> Find<T>() => Scene.SelectMany(o => o.components).OfType<T>().ToList();
 
     public static void Frame(float deltaTime)
     {
