@@ -62,10 +62,12 @@ public class JobsTests
     [InlineData(true)]
     public void PiecesAreDrawnFarToNearOrAtTheirManualDepth(bool manual)
     {
-        var near = Editor.Piece("near", new(3, 0, 0));
+        var near = Editor.Piece("near", new(-3, 0, 0));
         var far = Editor.Piece("far", new(0, 0, 0));
         near.ManualDepth = manual;
         near.Depth = 100;
+        Frames(1);
+        near.transform.position = new(3, 0, 0);
         Frames(1);
 
         Assert.Equal(manual, Depth(near.LinkedImage) > Depth(far.LinkedImage));

@@ -89,7 +89,7 @@ public class IsoHandler : MonoBehaviour
         for (int i = 0; i < pieceList.Count; i++)
         {
             pieceList[i].Behind.Clear();
-            pieceList[i].CameraDepth = pieceList[i].ManualDepth ? pieceList[i].Depth : Utils.GetDepthInOrthoCam(pieceList[i].LinkedImage, mainCamera);
+            pieceList[i].CameraDepth = pieceList[i].ManualDepth ? pieceList[i].Depth : Utils.GetDepthInOrthoCam(pieceList[i].gameObject, mainCamera);
         }
         for (int i = 0; i < spriteList.Count; i++)
         {
