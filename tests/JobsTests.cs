@@ -26,15 +26,17 @@ public class JobsTests
     }
 
     [Fact]
-    public void SpriteBehindAPieceIsDrawnJustBehindItTheOthersInFront()
+    public void SpritesBehindAPieceAreDrawnJustBehindItTheOthersInFront()
     {
         var piece = Editor.Piece("piece", new(0, 0, 0));
         var behind = Editor.Sprite("behind", new(-1, -1, 1));
+        var farther = Editor.Sprite("farther behind", new(-2, -2, 2));
         var front = Editor.Sprite("front", new(2, 2, -2));
         Editor.Add<BoxCollider>("not a piece", new(3, 3, -3));
         Frames(1);
 
         Assert.Equal(0.001, Depth(behind.Mesh) - Depth(piece.LinkedImage), 0.0002);
+        Assert.Equal(0.002, Depth(farther.Mesh) - Depth(piece.LinkedImage), 0.0002);
         Assert.True(Depth(front.Mesh) < Depth(piece.LinkedImage));
         foreach (var sprite in new[] { behind, front })
         {
@@ -43,18 +45,6 @@ public class JobsTests
             Assert.Equal(place.x, drawn.x, 0.01);
             Assert.Equal(place.y, drawn.y, 0.01);
         }
-    }
-
-    [Fact]
-    public void SpritesBehindOnePieceAreDrawnFarToNear()
-    {
-        var piece = Editor.Piece("piece", new(0, 0, 0));
-        var near = Editor.Sprite("near", new(-1, -1, 1));
-        var far = Editor.Sprite("far", new(-2, -2, 2));
-        Frames(1);
-
-        Assert.True(Depth(far.Mesh) > Depth(near.Mesh));
-        Assert.True(Depth(near.Mesh) > Depth(piece.LinkedImage));
     }
 
     [Theory]
@@ -79,13 +69,13 @@ public class JobsTests
         var piece = Editor.Piece("piece", new(0, 0, 0));
         var sprite = Editor.Sprite("sprite", new(2, 2, -2));
         Frames(1);
-        Engine.Destroy(sprite.gameObject);
+        Object.Destroy(sprite.gameObject);
         sprite.Mesh.transform.position = new();
         Frames(1);
 
         Assert.Equal(0, sprite.Mesh.transform.position.magnitude);
-        Engine.Destroy(GameObject.Find("IsoHandler"));
-        Engine.Destroy(piece.gameObject);
+        Object.Destroy(GameObject.Find("IsoHandler"));
+        Object.Destroy(piece.gameObject);
     }
 
     [Fact]
@@ -137,5 +127,8 @@ public class JobsTests
             Assert.True(leaf.transform.up.y >= 0.953f); // cos²(12.5°)
         }
         Assert.Equal(0, spawner.Leaf.transform.position.magnitude);
+        spawner.MaxLeaves = 2;
+        Frames(20);
+        Assert.Equal(2, Engine.Find<LeafPhysics>().Count);
     }
 }

@@ -6,6 +6,7 @@ public class LeafSpawner : MonoBehaviour
     public LeafPhysics Leaf;
     public float Radius = 3.0f;
     public float Rate = 5.0f; // Leaves per second
+    public int MaxLeaves = 100; // The oldest goes when there are more
 
     private float time = 0.0f;
 
@@ -26,6 +27,11 @@ public class LeafSpawner : MonoBehaviour
 
             var leaf = Instantiate(Leaf);
             leaves.Add(leaf);
+            while (leaves.Count > MaxLeaves)
+            {
+                Destroy(leaves[0].gameObject);
+                leaves.RemoveAt(0);
+            }
             leaf.transform.position = newPos;
             leaf.transform.rotation = Quaternion.Euler(new(
                 (Random.value - 0.5f) * 25,

@@ -109,6 +109,12 @@ public class Object
         }
         return copy.GetComponent<T>();
     }
+
+    public static void Destroy(GameObject gameObject)
+    {
+        Engine.Scene.Remove(gameObject);
+        gameObject.components.OfType<MonoBehaviour>().ToList().ForEach(b => Engine.Send(b, "OnDestroy"));
+    }
 }
 
 public class GameObject : Object
@@ -290,12 +296,6 @@ public static class Engine
         Physics.Simulate(deltaTime);
     }
 
-    public static void Destroy(GameObject gameObject)
-    {
-        Scene.Remove(gameObject);
-        gameObject.components.OfType<MonoBehaviour>().ToList().ForEach(b => Send(b, "OnDestroy"));
-    }
-
-    private static void Send(MonoBehaviour behaviour, string message) =>
+    internal static void Send(MonoBehaviour behaviour, string message) =>
         behaviour.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(behaviour, null);
 }
