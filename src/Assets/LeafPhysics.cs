@@ -80,9 +80,7 @@ public class LeafPhysics : MonoBehaviour
         {
             force.Update(Time.deltaTime);
         }
-        float wind = Mathf.Max(new float[]{
-            BaseWindForce * Mathf.Pow(Mathf.Abs(transform.up.y), AnglePow) * -body.velocity.y,
-        });
+        float wind = BaseWindForce * Mathf.Pow(Mathf.Abs(transform.up.y), AnglePow) * -body.velocity.y;
         body.AddForceAtPosition(Vector3.up * wind * (1 + PlusX.Current), transform.position + Vector3.right * 0.4f);
         body.AddForceAtPosition(Vector3.up * wind * (1 + MinusX.Current), transform.position - Vector3.right * 0.4f);
         body.AddForceAtPosition(Vector3.up * wind * (1 + PlusZ.Current), transform.position + Vector3.forward * 0.4f);

@@ -68,7 +68,6 @@ public static class Mathf
     public static float Pow(float f, float p) => MathF.Pow(f, p);
     public static float Min(float a, float b) => Math.Min(a, b);
     public static float Max(float a, float b) => Math.Max(a, b);
-    public static float Max(params float[] values) => values.Max();
 }
 
 public static class Random
