@@ -68,8 +68,8 @@ public class LeafPhysics : MonoBehaviour
             }
             else
             {
-                var sign = Math.Max(-change, Math.Min(change, target - current));
-                current += sign;
+                var step = Math.Max(-change, Math.Min(change, target - current));
+                current += step;
             }
         }
     }
@@ -86,9 +86,9 @@ public class LeafPhysics : MonoBehaviour
         body.AddForceAtPosition(Vector3.up * wind * (1 + PlusZ.Current), transform.position + Vector3.forward * 0.4f);
         body.AddForceAtPosition(Vector3.up * wind * (1 + MinusZ.Current), transform.position - Vector3.forward * 0.4f);
 
-        var torqueX = -this.transform.up.x;
-        var torqueZ = -this.transform.up.z;
-        var fall = System.Math.Max(0, -body.velocity.y);
+        var torqueX = -transform.up.x;
+        var torqueZ = -transform.up.z;
+        var fall = Math.Max(0, -body.velocity.y);
 
         body.AddRelativeForce(fall * new Vector3(torqueX * TorqueSideScale, 0, torqueZ * TorqueSideScale));
         body.AddRelativeTorque(fall * new Vector3(Mathf.Max(-TorqueBounds, Mathf.Min(TorqueBounds, torqueX * TorqueScale * 1.2f)) + TorqueX.Current * 0.5f, 0, Mathf.Max(-TorqueBounds, Mathf.Min(TorqueBounds, torqueZ * TorqueScale)) + TorqueZ.Current * 0.5f));
