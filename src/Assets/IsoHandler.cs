@@ -98,11 +98,10 @@ public class IsoHandler : MonoBehaviour
         spriteList.Sort(SpriteSort);
 
         var pieceMask = LayerMask.GetMask("iso_piece");
-        RaycastHit hit = new();
         for (int i = 0; i < spriteList.Count; i++)
         {
             var sprite = spriteList[i];
-            if (Physics.Raycast(new Ray(sprite.transform.position, -mainCamera.transform.forward), out hit, sprite.CameraDepth, pieceMask))
+            if (Physics.Raycast(new Ray(sprite.transform.position, -mainCamera.transform.forward), out var hit, sprite.CameraDepth, pieceMask))
             {
                 var piece = hit.collider.GetComponentInParent<IsoPiece>();
                 piece.Behind.Add(sprite);
@@ -135,11 +134,11 @@ public class IsoHandler : MonoBehaviour
     {
         var orthoPos = Utils.GetPosInOrthoCam(getPos, mainCamera);
         var mainTransform = mainCamera.transform;
-        var trueDepth = mainTransform.position
+        var sortedPos = mainTransform.position
             + mainTransform.right * orthoPos.x
             + mainTransform.up * orthoPos.y
             + mainTransform.forward * nextDepth;
-        setPos.transform.position = trueDepth;
+        setPos.transform.position = sortedPos;
         nextDepth -= 0.001f;
     }
 }
